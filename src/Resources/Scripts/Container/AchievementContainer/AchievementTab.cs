@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using AFramework;
+using AFramework.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DunkMaster
+{
+    public class AchievementTab : UIBehaviour
+    {
+        public Transform Content;
+        public AchievementContent AchievementTabContent;
+        public Button CloseButton;
+        List<AchievementContent> mContentList;
+        
+        public void InitUI()
+        {
+            mContentList = new List<AchievementContent>();
+            
+            CloseButton.onClick.AddListener(() => { MainMenu.instance.SelectTab(MainMenu.TabIndex.None); });
+            List<AchievementRecord> configs = AchievementManager.instance.AchievementConfig.Record;
+            for (int i = 0; i < configs.Count; i++)
+            {
+                AchievementContent playerTabContent = Instantiate(AchievementTabContent, Content);
+                playerTabContent.InitUI(configs[i]);
+                mContentList.Add(playerTabContent);
+            }
+            
+            AchievementTabContent.gameObject.SetActive(false);
+
+            UpdateUI();
+        }
+
+        public void UpdateUI()
+        {
+            for (int i = 0; i < mContentList.Count; i++)
+            {
+                mContentList[i].UpdateUI();
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using AFramework;
+using AFramework.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DunkMaster
+{
+    public class ArtifactTab : UIBehaviour
+    {
+        public Button FullCloseButton;
+        public Button CloseButton;
+        public Transform Content;
+        public ArtifactTabContent ArtifactTabContent;
+        List<ArtifactTabContent> mContentList;
+
+        public void InitUI()
+        {
+            ArtifactManager.instance.EventOnArtifactUpdated += UpdateUI;
+            
+            mContentList = new List<ArtifactTabContent>();
+            FullCloseButton.onClick.AddListener(() => { MainMenu.instance.SelectTab(MainMenu.TabIndex.None); });
+            CloseButton.onClick.AddListener(() => { MainMenu.instance.SelectTab(MainMenu.TabIndex.None); });
+
+            List<ArtifactRecord> configs = ArtifactManager.instance.ArtifactConfig.Record;
+            for (int i = 0; i < configs.Count; i++)
+            {
+                ArtifactTabContent playerTabContent = Instantiate(ArtifactTabContent, Content);
+                playerTabContent.InitUI(configs[i]);
+                mContentList.Add(playerTabContent);
+
+                if (i == 0)
+                {
+                    playerTabContent.UpgradeButton.gameObject.AddComponent<TutorialButton>();
+                }
+            }
+
+            ArtifactTabContent.gameObject.SetActive(false);
+
+            UpdateUI();
+        }
+
+        public void UpdateUI()
+        {
+            for (int i = 0; i < mContentList.Count; i++)
+            {
+                mContentList[i].RefreshUI();
+            }
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WebRequest
+{
+    public delegate void stringDelegate(string result);
+
+    private string mUrl = string.Empty;
+    private Dictionary<string, string> mParams = new Dictionary<string, string>();
+    private Dictionary<string, string> mHeaders = new Dictionary<string, string>();
+    private stringDelegate mCallback;
+
+
+    public void SetUrl(string url)
+    {
+        mUrl = url;
+    }
+
+    public void AddParam(string pName, string pdata)
+    {
+        mParams.Add(pName, pdata);
+    }
+
+    public void Addheader(string hName, string hData)
+    {
+        mHeaders.Add(hName, hData);
+    }
+
+    public void SetCallback(stringDelegate callback)
+    {
+        mCallback = callback;
+    }
+
+    public IEnumerator StartRequest()
+    {
+        WWW w;
+        Dictionary<string, string> postHeader = new Dictionary<string, string>();
+        foreach (KeyValuePair<string, string> var in mHeaders)
+        {
+            postHeader.Add(var.Key, var.Value);
+        }
+        if (mParams.Count == 0)
+        {
+            w = new WWW(mUrl, null, postHeader);
+        }
+        else
+        {
+            WWWForm wwwForm = new WWWForm();
+            foreach (KeyValuePair<string, string> var in mParams)
+            {
+                wwwForm.AddField(var.Key, var.Value);
+            }
+            
+            w = new WWW(mUrl, wwwForm);
+            
+        }
+
+        float requestTime = 0.0f;
+        requestTime = Time.realtimeSinceStartup + 10.0f;
+
+        yield return new WaitUntil(() => w.isDone || requestTime < Time.realtimeSinceStartup);
+
+        if (mCallback != null)
+        {
+            mCallback((!string.IsNullOrEmpty(w.text)) ? w.text : w.error);
+        }
+    }
+
+    public IEnumerator StartJsonRequest()
+    {
+        yield return null;
+    }
+}
