@@ -220,6 +220,8 @@ namespace Spine.Unity
     {
         public SkeletonDataAsset skeletonDataAsset;
         public float timeScale = 1f;
+        public bool loop;
+        [UnityEngine.SerializeField] string _animationName;
         [NonSerialized] Skeleton mSkeleton;
         [NonSerialized] AnimationState mState;
 
@@ -227,9 +229,15 @@ namespace Spine.Unity
         public AnimationState state { get { Initialize(); return mState; } }
         public AnimationState AnimationState { get { return state; } }
 
+        /// <summary>The animation playing on track 0; set before the first use, the one it starts with.</summary>
         public string AnimationName
         {
             get { var e = state.GetCurrent(0); return e == null ? null : e.animation.name; }
+            set
+            {
+                _animationName = value;
+                if (mState != null) mState.SetAnimation(0, value, loop);
+            }
         }
 
         void Initialize()
@@ -238,6 +246,7 @@ namespace Spine.Unity
             var data = skeletonDataAsset.GetSkeletonData(false);
             mSkeleton = new Skeleton(data);
             mState = new AnimationState(data);
+            if (!string.IsNullOrEmpty(_animationName)) mState.SetAnimation(0, _animationName, loop);
         }
 
         void Update() { Update(UnityEngine.Time.deltaTime); }

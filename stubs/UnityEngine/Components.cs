@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering-side components and assets: Sprite, Material, Renderer,
 // SpriteRenderer, MeshRenderer, Camera, Canvas, ParticleSystem, Animator with its clips and
-// AnimationEvents, AudioClip. Nothing is drawn; what the game reads and times is kept.
+// AnimationEvents, AudioClip, AudioSource. Nothing is drawn or heard; what the game reads and times is kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +40,18 @@ namespace UnityEngine
     }
 
     public class Canvas : Behaviour { }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop;
+        public bool mute;
+        [NonSerialized] bool mPlaying;
+        public bool isPlaying { get { return mPlaying; } }
+        public void Play() { mPlaying = clip != null; }
+        public void Stop() { mPlaying = false; }
+        public void PlayOneShot(AudioClip oneShot) { }
+    }
 
     public class ParticleSystem : Component
     {

@@ -275,7 +275,7 @@ namespace UnityEngine
             return string.Join("/", parts);
         }
 
-        internal static bool PathMatches(GameObject go, string name)
+        public static bool PathMatches(GameObject go, string name)
         {
             if (go.name == name) return true;
             var path = PathOf(go);
@@ -290,12 +290,18 @@ namespace UnityEngine
                     foreach (var t in go.transform.SelfAndDescendants()) yield return t.gameObject;
         }
 
-        /// <summary>The active texts, by path, in drawing order.</summary>
+        /// <summary>The active texts, and the filled images as percentages, by path, in drawing order.</summary>
         public static List<KeyValuePair<string, string>> Texts()
         {
-            return DrawOrder().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g.components.OfType<UI.Text>().Where(t => t.enabled && !t.destroyed))
-                .Select(t => new KeyValuePair<string, string>(PathOf(t.gameObject), t.text)).ToList();
+            var list = new List<KeyValuePair<string, string>>();
+            foreach (var g in DrawOrder().Where(g => g.activeInHierarchy))
+                foreach (var c in g.components)
+                {
+                    if (c is UI.Text t && t.enabled) list.Add(new KeyValuePair<string, string>(PathOf(g), t.text));
+                    if (c is UI.Image i && i.enabled && i.type == UI.Image.Type.Filled)
+                        list.Add(new KeyValuePair<string, string>(PathOf(g), Mathf.RoundToInt(i.fillAmount * 100) + "%"));
+                }
+            return list;
         }
 
         /// <summary>Active objects a click reaches: buttons, event triggers, pointer-click handlers.</summary>

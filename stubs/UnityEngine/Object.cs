@@ -80,12 +80,14 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, typeof(Transform)) { }
-        internal GameObject(string name, Type transformType)
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
             isAsset = Host.MakingAssets;
-            mTransform = (Transform)Attach(transformType);
+            mTransform = (Transform)Attach(components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
             Host.Register(this);
+            foreach (var type in components)
+                if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
 
         public Transform transform { get { return mTransform; } }

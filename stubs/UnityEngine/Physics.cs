@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics, just enough for the game: Rigidbody2D bodies under gravity with
 // AddForce (ForceMode2D.Force over one 0.02 s step) and AddTorque, and trigger overlaps between
-// circle and box Collider2Ds sent as OnTriggerEnter2D. No solid collisions. Cloth and SphereCollider
+// circle and box Collider2Ds (their bounding boxes, swept over each step) sent as OnTriggerEnter2D.
+// Fixed steps of 0.02 s as Unity's FixedUpdate. No solid collisions. Cloth and SphereCollider
 // are kept as data (the net is drawn by Unity's cloth, which is not simulated here).
 using System;
 using System.Collections.Generic;
@@ -16,8 +17,8 @@ namespace UnityEngine
         [NonSerialized] public Vector2 velocity;
         [NonSerialized] public float angularVelocity;
 
-        public void AddForce(Vector2 force) { velocity += force * (Physics2D.Step_ / mass); }
-        public void AddTorque(float torque) { angularVelocity += torque * Physics2D.Step_ / mass; }
+        public void AddForce(Vector2 force) { velocity += force * (Physics2D.FixedStep / mass); }
+        public void AddTorque(float torque) { angularVelocity += torque * Physics2D.FixedStep / mass; }
     }
 
     public class Collider2D : Behaviour
@@ -60,31 +61,31 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        internal const float Step_ = 0.02f;
-        const int SubSteps = 10;
+        /// <summary>The fixed step (Time.fixedDeltaTime); AddForce acts over one step.</summary>
+        internal const float FixedStep = 0.02f;
         public static Vector2 gravity = new Vector2(0, -9.81f);
+        static float sAccumulated;
         static HashSet<(Collider2D, Collider2D)> sContacts = new HashSet<(Collider2D, Collider2D)>();
 
+        /// <summary>Runs the fixed steps that fall in dt of scaled time (semi-implicit Euler, as Unity).</summary>
         internal static void Step(float dt)
         {
-            var bodies = Host.Active<Rigidbody2D>().ToList();
-            if (bodies.Count == 0) { sContacts.Clear(); return; }
-            float h = dt / SubSteps;
-            for (int i = 0; i < SubSteps; i++)
+            for (sAccumulated += dt; sAccumulated >= FixedStep; sAccumulated -= FixedStep)
             {
+                var bodies = Host.Active<Rigidbody2D>().Where(b => !b.isKinematic).ToList();
+                var moves = new Dictionary<GameObject, Vector2>();
                 foreach (var b in bodies)
                 {
-                    if (b.destroyed || !b.gameObject.activeInHierarchy || b.isKinematic) continue;
-                    var g = gravity * b.gravityScale;
+                    b.velocity += gravity * (b.gravityScale * FixedStep);
                     var p = b.transform.position;
-                    b.transform.position = new Vector3(p.x + b.velocity.x * h + 0.5f * g.x * h * h, p.y + b.velocity.y * h + 0.5f * g.y * h * h, p.z);
-                    b.velocity += g * h;
+                    moves[b.gameObject] = p;
+                    b.transform.position = new Vector3(p.x + b.velocity.x * FixedStep, p.y + b.velocity.y * FixedStep, p.z);
                 }
-                Triggers(bodies);
+                Triggers(bodies, moves);
             }
         }
 
-        static void Triggers(List<Rigidbody2D> bodies)
+        static void Triggers(List<Rigidbody2D> bodies, Dictionary<GameObject, Vector2> moves)
         {
             var colliders = Host.Active<Collider2D>().ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
@@ -98,7 +99,7 @@ namespace UnityEngine
                     {
                         if (other.gameObject == b.gameObject || !other.enabled || !(mine.isTrigger || other.isTrigger)) continue;
                         var key = mine.GetHashCode() < other.GetHashCode() ? (mine, other) : (other, mine);
-                        if (now.Contains(key) || !Overlap(mine, other)) continue;
+                        if (now.Contains(key) || !Overlap(mine, other, moves[b.gameObject] - (Vector2)b.transform.position)) continue;
                         now.Add(key);
                         if (sContacts.Contains(key)) continue;
                         Host.SendMessage(mine.gameObject, "OnTriggerEnter2D", other);
@@ -109,23 +110,26 @@ namespace UnityEngine
             sContacts = now;
         }
 
-        static bool Overlap(Collider2D a, Collider2D b)
+        /// <summary>Whether a, swept back by 'back' to where it was a step ago, touches b (continuous detection).</summary>
+        static bool Overlap(Collider2D a, Collider2D b, Vector2 back)
         {
-            if (a is CircleCollider2D ca && b is CircleCollider2D cb)
-                return (ca.Center - cb.Center).magnitude <= ca.Radius + cb.Radius;
-            if (a is CircleCollider2D c) return CircleBox(c, b);
-            if (b is CircleCollider2D c2) return CircleBox(c2, a);
-            var d = a.Center - b.Center;
-            return Math.Abs(d.x) <= a.HalfSize.x + b.HalfSize.x && Math.Abs(d.y) <= a.HalfSize.y + b.HalfSize.y;
+            var ra = a is CircleCollider2D ca ? new Vector2(ca.Radius, ca.Radius) : a.HalfSize;
+            var rb = b is CircleCollider2D cb ? new Vector2(cb.Radius, cb.Radius) : b.HalfSize;
+            var half = ra + rb;
+            var from = a.Center + back - b.Center;
+            var to = a.Center - b.Center;
+            float t0 = 0, t1 = 1;
+            return Slab(from.x, to.x, half.x, ref t0, ref t1) && Slab(from.y, to.y, half.y, ref t0, ref t1);
         }
 
-        static bool CircleBox(CircleCollider2D c, Collider2D box)
+        static bool Slab(float from, float to, float half, ref float t0, ref float t1)
         {
-            var p = c.Center;
-            var m = box.Center;
-            var half = box.HalfSize;
-            var nearest = new Vector2(Mathf.Clamp(p.x, m.x - half.x, m.x + half.x), Mathf.Clamp(p.y, m.y - half.y, m.y + half.y));
-            return (p - nearest).magnitude <= c.Radius;
+            float d = to - from;
+            if (Math.Abs(d) < 1e-9f) return Math.Abs(from) <= half;
+            float a = (-half - from) / d, b = (half - from) / d;
+            t0 = Math.Max(t0, Math.Min(a, b));
+            t1 = Math.Min(t1, Math.Max(a, b));
+            return t0 <= t1;
         }
     }
 }

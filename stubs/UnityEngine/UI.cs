@@ -66,6 +66,9 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        public enum Type { Simple, Filled }
+        /// <summary>Filled images show fillAmount of themselves (bars, timers).</summary>
+        public Type type;
         public Sprite sprite;
         public float fillAmount = 1f;
         public bool preserveAspect;

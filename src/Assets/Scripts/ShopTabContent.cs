@@ -119,7 +119,7 @@ public class ShopTabContent : UIBehaviour
 
     void PurchaseSuccess()
     {
-        for(int i = 0; i < mConfig.ShopItemRewards.Length; ++i)
+        for(int i = 0; i < mConfig.ShopItemRewards.Count; ++i)
         {
             ShopItemReward reward = mConfig.ShopItemRewards[i];
             switch (reward.RewardType)

@@ -588,7 +588,7 @@ namespace DunkMaster
 
         void RandomIdleAnim()
         {
-            if (SingletonMono<GameManager>.instance.RageValue > GameManager.ERageLevel.Angry)
+            if (SingletonMono<GameManager>.instance.RageValue > RageType.Medium)
             {
                 mSkeletonAnimation.state.SetAnimation(0, DanceAnim, false);
                 return;

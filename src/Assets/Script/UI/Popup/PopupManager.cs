@@ -7,7 +7,7 @@ public class PopupManager : SingletonMono<PopupManager>
     private Stack<PopupBase> mOpenedPopupStack = new Stack<PopupBase>();
     private Dictionary<string, Stack<PopupBase>> mPopupCache = new Dictionary<string, Stack<PopupBase>>();
 
-    public void Push(string identifier, object[] initParams)
+    public void Push(string identifier, params object[] initParams)
     {
         if (!mPopupCache.ContainsKey(identifier))
         {

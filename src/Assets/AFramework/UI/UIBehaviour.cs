@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AFramework.UI
+{
+	/// <summary>The base of the game's UI components.</summary>
+	public class UIBehaviour : MonoBehaviour
+	{
+	}
+}
