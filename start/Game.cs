@@ -152,7 +152,7 @@ namespace Start
             foreach (var pair in now)
             {
                 string before;
-                if (!mLast.TryGetValue(pair.Key, out before) || before != pair.Value) Record(pair.Key, pair.Value);
+                if (mLast.TryGetValue(pair.Key, out before) ? before != pair.Value : pair.Value != "") Record(pair.Key, pair.Value);
             }
             foreach (var key in mLast.Keys.Where(k => k.StartsWith("popup ") && !now.ContainsKey(k))) Record(key, "closed");
             mLast = now;

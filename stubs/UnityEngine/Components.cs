@@ -28,7 +28,15 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
 
-        public static Camera main { get { return Host.Active<Camera>().FirstOrDefault(); } }
+        static Camera sMain;
+        public static Camera main
+        {
+            get
+            {
+                if (sMain == null || !sMain.isActiveAndEnabled) sMain = Host.Active<Camera>().FirstOrDefault();
+                return sMain;
+            }
+        }
 
         /// <summary>Orthographic camera looking down z: screen pixels to world units.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 p)

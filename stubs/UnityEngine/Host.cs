@@ -48,6 +48,8 @@ namespace UnityEngine
         internal static void Added(Behaviour b)
         {
             if (b.gameObject.isAsset) return;
+            b.update = Method(b.GetType(), "Update", 0);
+            b.onGUI = Method(b.GetType(), "OnGUI", 0);
             sBehaviours.Add(b);
             SyncOne(b);
         }
@@ -106,7 +108,11 @@ namespace UnityEngine
         internal static object Call(Component c, string name, params object[] args)
         {
             var m = Method(c.GetType(), name, args.Length);
-            if (m == null) return null;
+            return m == null ? null : Invoke(c, m, args);
+        }
+
+        static object Invoke(Component c, MethodInfo m, params object[] args)
+        {
             try { return m.Invoke(c, args); }
             catch (TargetInvocationException e)
             {
@@ -192,8 +198,8 @@ namespace UnityEngine
                 b.started = true;
                 if (Call(b, "Start") is IEnumerator e && b is MonoBehaviour m) StartCoroutine(m, e);
             }
-            foreach (var b in sBehaviours.ToList())
-                if (b.onEnabled && b.started && !b.destroyed) Call(b, "Update");
+            foreach (var b in sBehaviours.Where(b => b.update != null).ToList())
+                if (b.onEnabled && b.started && !b.destroyed) Invoke(b, b.update);
 
             foreach (var co in sCoroutines.ToList())
             {
@@ -202,14 +208,15 @@ namespace UnityEngine
             }
             sCoroutines.RemoveAll(co => co.done);
 
-            foreach (var a in Active<Animator>()) a.Tick(Time.deltaTime);
-            foreach (var p in Active<ParticleSystem>()) p.Tick(Time.deltaTime);
+            var active = Active<Component>().ToList();
+            foreach (var a in active.OfType<Animator>()) a.Tick(Time.deltaTime);
+            foreach (var p in active.OfType<ParticleSystem>()) p.Tick(Time.deltaTime);
             DG.Tweening.DOTween.Tick(Time.deltaTime);
-            Physics2D.Step(Time.deltaTime);
+            Physics2D.Step(Time.deltaTime, active.OfType<Rigidbody2D>().ToList(), active.OfType<Collider2D>().ToList());
 
             GUI.Labels.Clear();
-            foreach (var b in sBehaviours.ToList())
-                if (b.onEnabled && b.started && !b.destroyed) Call(b, "OnGUI");
+            foreach (var b in sBehaviours.Where(b => b.onGUI != null).ToList())
+                if (b.onEnabled && b.started && !b.destroyed) Invoke(b, b.onGUI);
 
             DestroyPending();
             Input.EndFrame();
@@ -294,14 +301,27 @@ namespace UnityEngine
         public static List<KeyValuePair<string, string>> Texts()
         {
             var list = new List<KeyValuePair<string, string>>();
-            foreach (var g in DrawOrder().Where(g => g.activeInHierarchy))
-                foreach (var c in g.components)
-                {
-                    if (c is UI.Text t && t.enabled) list.Add(new KeyValuePair<string, string>(PathOf(g), t.text));
-                    if (c is UI.Image i && i.enabled && i.type == UI.Image.Type.Filled)
-                        list.Add(new KeyValuePair<string, string>(PathOf(g), Mathf.RoundToInt(i.fillAmount * 100) + "%"));
-                }
+            foreach (var go in sObjects)
+                if (go.transform.parent == null && !go.destroyed) AddTexts(go.transform, go.name, list);
             return list;
+        }
+
+        static void AddTexts(Transform t, string path, List<KeyValuePair<string, string>> list)
+        {
+            if (!t.gameObject.activeSelf) return;
+            foreach (var c in t.gameObject.components)
+            {
+                if (c is UI.Text text && text.enabled) list.Add(new KeyValuePair<string, string>(path, text.text));
+                if (c is UI.Image i && i.enabled && i.type == UI.Image.Type.Filled)
+                    list.Add(new KeyValuePair<string, string>(path, Mathf.RoundToInt(i.fillAmount * 100) + "%"));
+            }
+            var seen = new Dictionary<string, int>();
+            foreach (var child in t.children)
+            {
+                int n;
+                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 1;
+                AddTexts(child, path + "/" + child.name + (n > 1 ? "#" + n : ""), list);
+            }
         }
 
         /// <summary>Active objects a click reaches: buttons, event triggers, pointer-click handlers.</summary>

@@ -179,6 +179,7 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Enabled = true;
         [NonSerialized] internal bool awoken, started, onEnabled;
+        [NonSerialized] internal MethodInfo update, onGUI;
 
         public bool enabled
         {
@@ -331,6 +332,7 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 var copy = c is Transform ? go.transform : go.Attach(c.GetType());
+                if (copy is Behaviour b) Host.Added(b);
                 map[c] = copy;
                 pairs.Add(new KeyValuePair<Component, Component>(c, copy));
             }

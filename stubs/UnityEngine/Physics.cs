@@ -68,11 +68,11 @@ namespace UnityEngine
         static HashSet<(Collider2D, Collider2D)> sContacts = new HashSet<(Collider2D, Collider2D)>();
 
         /// <summary>Runs the fixed steps that fall in dt of scaled time (semi-implicit Euler, as Unity).</summary>
-        internal static void Step(float dt)
+        internal static void Step(float dt, List<Rigidbody2D> allBodies, List<Collider2D> colliders)
         {
             for (sAccumulated += dt; sAccumulated >= FixedStep; sAccumulated -= FixedStep)
             {
-                var bodies = Host.Active<Rigidbody2D>().Where(b => !b.isKinematic).ToList();
+                var bodies = allBodies.Where(b => !b.isKinematic && !b.destroyed && b.gameObject.activeInHierarchy).ToList();
                 var moves = new Dictionary<GameObject, Vector2>();
                 foreach (var b in bodies)
                 {
@@ -81,13 +81,12 @@ namespace UnityEngine
                     moves[b.gameObject] = p;
                     b.transform.position = new Vector3(p.x + b.velocity.x * FixedStep, p.y + b.velocity.y * FixedStep, p.z);
                 }
-                Triggers(bodies, moves);
+                Triggers(bodies, colliders.Where(c => !c.destroyed && c.isActiveAndEnabled).ToList(), moves);
             }
         }
 
-        static void Triggers(List<Rigidbody2D> bodies, Dictionary<GameObject, Vector2> moves)
+        static void Triggers(List<Rigidbody2D> bodies, List<Collider2D> colliders, Dictionary<GameObject, Vector2> moves)
         {
-            var colliders = Host.Active<Collider2D>().ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             foreach (var b in bodies)
             {
