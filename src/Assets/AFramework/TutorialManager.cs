@@ -17,6 +17,7 @@ namespace AFramework
 			TutorialPart_Game_Death,
 		}
 
+		/// <summary>Start: a tutorial is about to begin (before its begin action); StartTutorial: it has begun.</summary>
 		public enum ETutorialEventTrigger
 		{
 			Start,
@@ -61,11 +62,10 @@ namespace AFramework
 			mEndAction = customEndAction;
 			mStepEndActions = stepEndActions;
 
+			Notify(id, ETutorialEventTrigger.Start);
 			if (customBeginAction != null)
 				customBeginAction();
-
 			Notify(id, ETutorialEventTrigger.StartTutorial);
-			Notify(id, ETutorialEventTrigger.Start);
 		}
 
 		/// <summary>Ends the current step with the player's input; the last step completes the tutorial.</summary>
@@ -92,10 +92,6 @@ namespace AFramework
 				if (mEndAction != null)
 					mEndAction();
 				Notify(id, ETutorialEventTrigger.CompleteTutorial);
-			}
-			else
-			{
-				Notify(id, ETutorialEventTrigger.Start);
 			}
 		}
 
