@@ -24,5 +24,65 @@ namespace Tests
                 Assert.DoesNotContain("popups:", screen); // the daily reward starts on the second day
             });
         }
+    
+        [Fact]
+        public void A_wrong_command_a_covered_play_area_or_a_name_with_nothing_to_click_change_nothing()
+        {
+            string save = NewSave();
+            Fresh(() =>
+            {
+                var game = Boot(save);
+                Assert.StartsWith("Unknown command 'jump'", game.Do("jump"));
+                Assert.StartsWith("Unknown command", game.Do("tap many"));
+                Assert.StartsWith("Nothing active to click named 'ShopTab/CloseButton'", game.Do("click ShopTab/CloseButton"));
+                Assert.Contains("could be:", game.Do("click UpgradeButton") + game.Do("click MainCharacterButton") + game.Do("click UpgradeButton"));
+                int frame = Time.frameCount;
+                Assert.StartsWith("The play area is covered", game.Do("tap 5"));
+                Assert.Equal(frame, Time.frameCount);
+            });
+        }
+
+        [Fact]
+        public void A_web_request_gets_with_headers_and_posts_its_params_to_a_local_server()
+        {
+            Fresh(() =>
+            {
+                var listener = new System.Net.HttpListener();
+                int port = 20000 + System.Environment.ProcessId % 20000;
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        var context = listener.GetContext();
+                        var body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
+                        var answer = System.Text.Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.Headers["X-Key"] + " " + body);
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                });
+                var runner = new GameObject("web").AddComponent<MonoBehaviour>();
+                string Request(bool post)
+                {
+                    var request = new WebRequest();
+                    string result = null;
+                    request.SetUrl("http://127.0.0.1:" + port + "/");
+                    if (post) request.AddParam("level", "7");
+                    else request.Addheader("X-Key", "abc");
+                    request.SetCallback(answer => result = answer);
+                    runner.StartCoroutine(request.StartRequest());
+                    for (int i = 0; i < 300 && result == null; i++)
+                    {
+                        Host.Frame();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    return result;
+                }
+                Assert.Equal("GET abc ", Request(false));
+                Assert.Equal("POST  level=7", Request(true));
+                listener.Stop();
+            });
+        }
     }
 }
