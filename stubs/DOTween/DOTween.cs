@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InBack, OutBack }
+    public enum Ease { Linear, InQuad, OutQuad, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
     public enum PathType { Linear, CatmullRom }
 
@@ -57,7 +57,6 @@ namespace DG.Tweening
             {
                 case Ease.Linear: return t;
                 case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
                 case Ease.InBack: return t * t * ((s + 1) * t - s);
                 case Ease.OutBack: t -= 1; return t * t * ((s + 1) * t + s) + 1;
                 default: return 1 - (1 - t) * (1 - t);

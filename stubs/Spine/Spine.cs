@@ -50,7 +50,6 @@ namespace Spine
             if (events.Length > 0) timelines.Add(new EventTimeline(events));
         }
         public string Name { get { return name; } }
-        public float Duration { get { return duration; } }
         internal IEnumerable<Event> Events { get { return timelines.Items.OfType<EventTimeline>().SelectMany(t => t.Events); } }
     }
 
@@ -227,7 +226,6 @@ namespace Spine.Unity
 
         public Skeleton skeleton { get { Initialize(); return mSkeleton; } }
         public AnimationState state { get { Initialize(); return mState; } }
-        public AnimationState AnimationState { get { return state; } }
 
         /// <summary>The animation playing on track 0; set before the first use, the one it starts with.</summary>
         public string AnimationName

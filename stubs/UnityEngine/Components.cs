@@ -55,9 +55,7 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         [NonSerialized] bool mPlaying;
-        public bool isPlaying { get { return mPlaying; } }
         public void Play() { mPlaying = clip != null; }
-        public void Stop() { mPlaying = false; }
         public void PlayOneShot(AudioClip oneShot) { }
     }
 
@@ -66,10 +64,8 @@ namespace UnityEngine
         public float duration = 1f;
         [NonSerialized] float mLeft;
         [NonSerialized] bool mPlaying;
-        public bool isPlaying { get { return mPlaying; } }
         public bool isStopped { get { return !mPlaying; } }
         public void Play() { mPlaying = true; mLeft = duration; }
-        public void Stop() { mPlaying = false; }
         internal void Tick(float dt)
         {
             if (!mPlaying) return;
@@ -89,7 +85,6 @@ namespace UnityEngine
     {
         public float length;
         [NonSerialized] internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
-        public AnimationEvent[] animationEvents { get { return events.ToArray(); } }
         public void AddEvent(AnimationEvent evt) { events.Add(evt); events.Sort((a, b) => a.time.CompareTo(b.time)); }
     }
 
@@ -116,8 +111,6 @@ namespace UnityEngine
                 return h;
             }
         }
-
-        public string CurrentClipName { get { return mClip == null ? null : mClip.name; } }
 
         public void Play(string stateName) { Play(StringToHash(stateName)); }
 

@@ -56,8 +56,8 @@ namespace UnityEngine
 
         static bool Suspended { get { return Loading || sSuspended > 0; } }
 
-        internal static bool BeginClone() { sSuspended++; return true; }
-        internal static void EndClone(GameObject root, bool _) { sSuspended--; Sync(root); }
+        internal static void BeginClone() { sSuspended++; }
+        internal static void EndClone(GameObject root) { sSuspended--; Sync(root); }
 
         internal static void Sync(GameObject root)
         {
@@ -403,7 +403,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
 
@@ -413,23 +412,21 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
-            unscaledTime += dt;
         }
     }
 
     /// <summary>The pointer as the game reads it; the start presses, moves and releases it.</summary>
     public static class Input
     {
-        static bool sHeld, sDown, sUp;
+        static bool sHeld, sDown;
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && sDown; }
         public static bool GetMouseButton(int button) { return button == 0 && sHeld; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && sUp; }
 
         public static void Press(Vector2 position) { mousePosition = position; sHeld = true; sDown = true; }
         public static void Move(Vector2 position) { mousePosition = position; }
-        public static void Release() { if (sHeld) { sHeld = false; sUp = true; } }
-        internal static void EndFrame() { sDown = false; sUp = false; }
+        public static void Release() { sHeld = false; }
+        internal static void EndFrame() { sDown = false; }
     }
 
     public static class Screen
@@ -454,9 +451,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static readonly List<string> Errors = new List<string>();
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogError(object message) { Errors.Add(message?.ToString()); Console.Error.WriteLine("Error: " + message); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 }

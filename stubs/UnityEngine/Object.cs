@@ -132,7 +132,6 @@ namespace UnityEngine
         }
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
 
         public static GameObject Find(string name)
         {
@@ -199,12 +198,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutine(routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this); }
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Host.Call(this, methodName);
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -218,7 +211,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public Transform root { get { return mParent == null ? this : mParent.root; } }
 
         public Vector3 lossyScale
         {
@@ -271,8 +263,6 @@ namespace UnityEngine
             mParent.children.Add(this);
         }
 
-        public int GetSiblingIndex() { return mParent == null ? 0 : mParent.children.IndexOf(this); }
-
         public Transform Find(string path)
         {
             Transform t = this;
@@ -299,13 +289,10 @@ namespace UnityEngine
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMin;
-        public Vector2 offsetMax;
-        public Vector2 anchoredPosition;
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return Activator.CreateInstance<T>(); }
     }
 
     // Instantiate: a deep clone of a hierarchy whose references into the hierarchy point into the clone.
@@ -314,12 +301,12 @@ namespace UnityEngine
         public static GameObject Clone(GameObject original, Transform parent, Dictionary<object, object> map = null)
         {
             map = map ?? new Dictionary<object, object>();
-            bool loading = Host.BeginClone();
+            Host.BeginClone();
             var pairs = new List<KeyValuePair<Component, Component>>();
             var root = CreateTree(original, parent, map, pairs);
             root.name = original.name + "(Clone)";
             foreach (var pair in pairs) CopyFields(pair.Key, pair.Value, map);
-            Host.EndClone(root, loading);
+            Host.EndClone(root);
             return root;
         }
 

@@ -15,8 +15,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> mCalls = new List<UnityAction>();
         public void AddListener(UnityAction call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction call) { mCalls.Remove(call); }
-        public void RemoveAllListeners() { mCalls.Clear(); }
         public void Invoke() { foreach (var c in mCalls.ToArray()) c(); }
     }
 
@@ -24,7 +22,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> mCalls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { mCalls.Remove(call); }
         public void Invoke(T0 arg) { foreach (var c in mCalls.ToArray()) c(arg); }
     }
 }
