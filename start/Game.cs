@@ -143,7 +143,7 @@ namespace Start
         static IEnumerable<string> OpenPopups()
         {
             foreach (Transform child in SingletonMono<PopupManager>.instance.transform)
-                if (child.gameObject.activeSelf) yield return child.name.Replace("(Clone)", "");
+                if (child.gameObject.activeSelf && child.GetComponent<PopupBase>() != null) yield return child.name.Replace("(Clone)", "");
         }
 
         void Snapshot()
