@@ -14,6 +14,19 @@ namespace Tests
     {
         static BoosterManager Boosters { get { return SingletonMono<BoosterManager>.instance; } }
 
+        static int AllBoosters()
+        {
+            return Enum.GetValues(typeof(ActionBoosterType)).Cast<ActionBoosterType>().Sum(Boosters.GetBoosterRemain);
+        }
+
+        /// <summary>From level 4 the fairy chest comes out after its cooldown.</summary>
+        static void BringFairy(Start.Game game)
+        {
+            SingletonMono<LevelManager>.instance.ChangeLevel(4);
+            game.Do("click PopupReachLevel(Clone)/SkipButton");
+            game.Do("wait 301");
+        }
+
         [Fact]
         public void Tapping_throws_balls_that_score_and_fast_taps_raise_rage()
         {
@@ -218,11 +231,11 @@ namespace Tests
                 var game = Boot(save);
                 Singleton<GameData>.instance.AddGold(1000);
                 Singleton<GameData>.instance.AddDiamond(10);
-                int boosters = Enum.GetValues(typeof(ActionBoosterType)).Cast<ActionBoosterType>().Sum(Boosters.GetBoosterRemain);
+                int boosters = AllBoosters();
                 game.Do("click ShopButton");
                 game.Do("click ShopItemPrefab(Clone)#7/BuyButton"); // a booster chest for 1000 gold
                 Assert.Equal("0", Gold.ToString());
-                Assert.Equal(boosters + 1, Enum.GetValues(typeof(ActionBoosterType)).Cast<ActionBoosterType>().Sum(Boosters.GetBoosterRemain));
+                Assert.Equal(boosters + 1, AllBoosters());
                 Assert.Contains("popups: PopupOpenSmallChest", game.Screen());
                 game.Do("wait 2");
                 game.Do("click ShopItemPrefab(Clone)/BuyButton"); // 5 x the level's reward for 10 diamonds
@@ -338,15 +351,11 @@ namespace Tests
             Fresh(() =>
             {
                 var game = Boot(save);
-                SingletonMono<LevelManager>.instance.ChangeLevel(4);
-                game.Do("click PopupReachLevel(Clone)/SkipButton");
-                game.Do("wait 301");
-                int autotap = Boosters.GetBoosterRemain(ActionBoosterType.Autotap) + Boosters.GetBoosterRemain(ActionBoosterType.SkillDunk)
-                    + Boosters.GetBoosterRemain(ActionBoosterType.MoneyRain) + Boosters.GetBoosterRemain(ActionBoosterType.DoubleDamage);
+                BringFairy(game);
+                int boosters = AllBoosters();
                 game.Do("click FairyChest");
                 Assert.Contains("popups: PopupOpenSmallChest", game.Screen());
-                Assert.Equal(autotap + 1, Boosters.GetBoosterRemain(ActionBoosterType.Autotap) + Boosters.GetBoosterRemain(ActionBoosterType.SkillDunk)
-                    + Boosters.GetBoosterRemain(ActionBoosterType.MoneyRain) + Boosters.GetBoosterRemain(ActionBoosterType.DoubleDamage));
+                Assert.Equal(boosters + 1, AllBoosters());
                 Assert.Equal(1, SingletonMono<AdsManager>.instance.TotalAdsViewed);
                 Assert.StartsWith("Nothing active", game.Do("click FairyChest"));
             });
@@ -359,9 +368,7 @@ namespace Tests
             Fresh(() =>
             {
                 var game = Boot(save);
-                SingletonMono<LevelManager>.instance.ChangeLevel(4);
-                game.Do("click PopupReachLevel(Clone)/SkipButton");
-                game.Do("wait 301");
+                BringFairy(game);
                 AdNetwork.Advertisement.VideoAvailable = false;
                 game.Do("click FairyChest");
                 Assert.Equal("No ads available", Text("PopupOk(Clone)/MessageText"));

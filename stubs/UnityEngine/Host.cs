@@ -268,18 +268,20 @@ namespace UnityEngine
         /// <summary>The object's path from its root, siblings of the same name numbered #2, #3...</summary>
         public static string PathOf(GameObject go)
         {
-            var parts = new List<string>();
-            for (var t = go.transform; t != null; t = t.parent)
-            {
-                string n = t.name;
-                if (t.parent != null)
+            var t = go.transform;
+            return t.parent == null ? Segment(t) : PathOf(t.parent.gameObject) + "/" + Segment(t);
+        }
+
+        static string Segment(Transform t)
+        {
+            int same = 0;
+            if (t.parent != null)
+                foreach (var sibling in t.parent.children)
                 {
-                    int same = t.parent.children.Where(x => x.name == t.name).ToList().IndexOf(t);
-                    if (same > 0) n += "#" + (same + 1);
+                    if (sibling == t) break;
+                    if (sibling.name == t.name) same++;
                 }
-                parts.Insert(0, n);
-            }
-            return string.Join("/", parts);
+            return same > 0 ? t.name + "#" + (same + 1) : t.name;
         }
 
         public static bool PathMatches(GameObject go, string name)
@@ -289,45 +291,41 @@ namespace UnityEngine
             return path == name || path.EndsWith("/" + name);
         }
 
-        /// <summary>Scene objects in drawing order: roots in creation order, children in sibling order.</summary>
-        public static IEnumerable<GameObject> DrawOrder()
+        /// <summary>The active scene objects with their paths, in drawing order: roots in creation order,
+        /// children in sibling order.</summary>
+        static IEnumerable<KeyValuePair<GameObject, string>> Shown()
         {
             foreach (var go in SceneObjects())
                 if (go.transform.parent == null)
-                    foreach (var t in go.transform.SelfAndDescendants()) yield return t.gameObject;
+                    foreach (var shown in Shown(go.transform, Segment(go.transform))) yield return shown;
+        }
+
+        static IEnumerable<KeyValuePair<GameObject, string>> Shown(Transform t, string path)
+        {
+            if (!t.gameObject.activeSelf) yield break;
+            yield return new KeyValuePair<GameObject, string>(t.gameObject, path);
+            foreach (var child in t.children.ToList())
+                foreach (var shown in Shown(child, path + "/" + Segment(child))) yield return shown;
         }
 
         /// <summary>The active texts, and the filled images as percentages, by path, in drawing order.</summary>
         public static List<KeyValuePair<string, string>> Texts()
         {
             var list = new List<KeyValuePair<string, string>>();
-            foreach (var go in sObjects)
-                if (go.transform.parent == null && !go.destroyed) AddTexts(go.transform, go.name, list);
+            foreach (var shown in Shown())
+                foreach (var c in shown.Key.components)
+                {
+                    if (c is UI.Text text && text.enabled) list.Add(new KeyValuePair<string, string>(shown.Value, text.text));
+                    if (c is UI.Image i && i.enabled && i.type == UI.Image.Type.Filled)
+                        list.Add(new KeyValuePair<string, string>(shown.Value, Mathf.RoundToInt(i.fillAmount * 100) + "%"));
+                }
             return list;
-        }
-
-        static void AddTexts(Transform t, string path, List<KeyValuePair<string, string>> list)
-        {
-            if (!t.gameObject.activeSelf) return;
-            foreach (var c in t.gameObject.components)
-            {
-                if (c is UI.Text text && text.enabled) list.Add(new KeyValuePair<string, string>(path, text.text));
-                if (c is UI.Image i && i.enabled && i.type == UI.Image.Type.Filled)
-                    list.Add(new KeyValuePair<string, string>(path, Mathf.RoundToInt(i.fillAmount * 100) + "%"));
-            }
-            var seen = new Dictionary<string, int>();
-            foreach (var child in t.children)
-            {
-                int n;
-                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 1;
-                AddTexts(child, path + "/" + child.name + (n > 1 ? "#" + n : ""), list);
-            }
         }
 
         /// <summary>Active objects a click reaches: buttons, event triggers, pointer-click handlers.</summary>
         public static List<GameObject> Clickables()
         {
-            var order = DrawOrder().Where(g => g.activeInHierarchy).ToList();
+            var order = Shown().Select(shown => shown.Key).ToList();
             // a full-screen image that takes raycasts (a popup's backdrop) hides what is drawn before it
             int blocker = order.FindLastIndex(g => g.GetComponent<UI.Image>() is UI.Image i && i.enabled && i.raycastTarget
                 && g.transform is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one);
