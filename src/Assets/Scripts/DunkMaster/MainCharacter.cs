@@ -333,8 +333,8 @@ namespace DunkMaster {
             {
                 DamagePrice = Config.BaseUpgradeDamagePrice * BigInteger.Pow(1.1f, mData.DamageLv - 1);
 
-                int section = mData.DamageLv / sLevelSection;
-                int sectionValue = mData.DamageLv % sLevelSection;
+                int section = (mData.DamageLv - 1) / sLevelSection;
+                int sectionValue = (mData.DamageLv - 1) % sLevelSection;
 
                 CurrentDamage = Config.BaseDamage;
 
@@ -356,8 +356,8 @@ namespace DunkMaster {
             {
                 DamageFactorPrice = Config.BaseUpgradeFactorPrice * BigInteger.Pow(1.1f, mData.FactorLv - 1);
 
-                int section = mData.FactorLv / sLevelSection;
-                int sectionValue = mData.FactorLv % sLevelSection;
+                int section = (mData.FactorLv - 1) / sLevelSection;
+                int sectionValue = (mData.FactorLv - 1) % sLevelSection;
 
                 CurrentDamageFactor = Config.BaseFactor;
 

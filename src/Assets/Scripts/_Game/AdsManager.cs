@@ -66,13 +66,13 @@ namespace DunkMaster
 
 			Advertisement.ShowRewardedVideo(finished =>
 			{
+				onVideoEnd(finished ? AdsVideoEndError.None : AdsVideoEndError.Skipped);
 				if (finished)
 				{
 					mData.TotalAdsViewed++;
 					if (AdsViewedEvent != null)
 						AdsViewedEvent();
 				}
-				onVideoEnd(finished ? AdsVideoEndError.None : AdsVideoEndError.Skipped);
 			});
 		}
 	}
