@@ -82,11 +82,18 @@ namespace Start
                 case "screen":
                     if (words.Length != 1) break;
                     return Screen();
+                case "pause":
+                    if (words.Length != 1) break;
+                    Host.Broadcast("OnApplicationFocus", false); // the phone sends the app to the background...
+                    Host.Broadcast("OnApplicationPause", true);
+                    Host.Broadcast("OnApplicationPause", false); // ...and back
+                    Host.Broadcast("OnApplicationFocus", true);
+                    return Report();
                 case "quit":
                     Quit();
                     return "Saved.";
             }
-            return "Unknown command '" + line.Trim() + "'. Commands: tap [N] | hold SECONDS | swipe DY | click NAME [SECONDS] | wait SECONDS | screen | quit";
+            return "Unknown command '" + line.Trim() + "'. Commands: tap [N] | hold SECONDS | swipe DY | click NAME [SECONDS] | wait SECONDS | screen | pause | quit";
         }
 
         /// <summary>Saves, as the application does when it quits.</summary>

@@ -342,6 +342,7 @@ namespace Start
             foreach (var tab in new Component[] { menu.MainCharacterTab, menu.BallTab, menu.ShopTab, menu.ArtifactTab })
                 tab.gameObject.SetActive(false);
             menu.AchievementNotice.SetActive(false);
+            menu.MainCharacterTab.MCDamage.UpgradeButton.gameObject.AddComponent<TutorialButton>(); // ends UpgradeDamage, as in the prefab
 
             Add<ActionMenu>("ActionMenu", canvas);
             Child("PopupManager", canvas, typeof(RectTransform), typeof(PopupManager));

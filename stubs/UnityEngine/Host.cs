@@ -334,6 +334,7 @@ namespace UnityEngine
             {
                 var g = order[i];
                 if (blocker >= 0 && i < blocker) continue;
+                if (g.transform.lossyScale.x == 0 || g.transform.lossyScale.y == 0) continue; // drawn at zero scale
                 bool clickable = g.GetComponent<UI.Button>() is UI.Button b && b.enabled
                     || g.GetComponent<EventSystems.EventTrigger>() != null
                     || g.components.Any(c => c is EventSystems.IPointerClickHandler && (!(c is Behaviour cb) || cb.enabled)

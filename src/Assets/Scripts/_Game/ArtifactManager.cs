@@ -65,11 +65,7 @@ namespace DunkMaster
 			SingletonMono<MainCharacter>.instance.InitArtifactSkin();
 
 			SingletonMono<LevelManager>.instance.EventLevelUp += TryUnlockArtifactTutorial;
-			SingletonMono<TutorialManager>.instance.OnTutorialEvent += (id, trigger) =>
-			{
-				if (trigger == TutorialManager.ETutorialEventTrigger.CompleteTutorial)
-					TryUnlockArtifactTutorial();
-			};
+			SingletonMono<LevelManager>.instance.EventOnDirectionChange += TryUnlockArtifactTutorial; // at the next enemy, outside other tutorials' events
 		}
 
 		/// <summary>Starts the UnlockArtifact tutorial once prestige is first possible.</summary>
