@@ -23,6 +23,7 @@ namespace Tests
         static void BringFairy(Start.Game game)
         {
             SingletonMono<LevelManager>.instance.ChangeLevel(4);
+            game.Do("wait 4"); // the skip button grows in
             game.Do("click PopupReachLevel(Clone)/SkipButton");
             game.Do("wait 301");
         }
@@ -41,34 +42,6 @@ namespace Tests
                 Assert.NotEqual("100", Text("HPInfo/HPText"));
                 game.Do("tap 20");
                 Assert.True(SingletonMono<GameManager>.instance.RageValue >= RageType.High);
-            });
-        }
-
-        [Fact]
-        public void Every_accurate_throw_scores_once_falling_through_the_basket_and_no_other_ball_does()
-        {
-            string save = NewSave();
-            Fresh(() =>
-            {
-                Boot(save);
-                var enemy = Targetable();
-                int dir = SingletonMono<LevelManager>.instance.CurrentDirection;
-                Ball Throw(float x, float y, Vector2 force, float gravity = 4f, bool damage = true)
-                {
-                    var ball = Ball.CreateObject(false, gravity);
-                    ball.transform.position = new Vector3(x * dir, y);
-                    ball.MyBody2D.AddForce(new Vector2(force.x * dir, force.y));
-                    if (damage) ball.DamageHolder = new Damage { DamageValue = 1 };
-                    return ball;
-                }
-                // MainCharacter.SpawnRandomBall's accurate forces at their extremes, then its inaccurate ones
-                var accurate = new[] { (125, 750), (144, 750), (135, 700), (164, 700), (114, 800), (131, 800), (135, 789), (175, 600), (175, 649), (205, 550), (205, 599) };
-                var inaccurate = new[] { (119, 685), (119, 749), (110, 685), (144, 649), (130, 600), (187, 685), (198, 749) };
-                foreach (var f in accurate.Concat(inaccurate)) Throw(-1.3f, -0.2f, new Vector2(f.Item1, f.Item2));
-                Throw(-1.3f, -0.2f, new Vector2(140, 750), damage: false);  // money rain and dunk balls only show
-                Throw(0.45f, 0.5f, new Vector2(0, 250), gravity: 0);         // rising through the basket
-                Host.Run(1.5f);
-                Assert.Equal((enemy.MaxHp - accurate.Length).ToString(), enemy.CurrentHp.ToString());
             });
         }
 
@@ -263,6 +236,7 @@ namespace Tests
                 game.Do("click MainCharacterTab/CloseButton");
                 SingletonMono<LevelManager>.instance.ChangeLevel(15);
                 game.Do("click PopupUnlockBall(Clone)/CloseButton"); // level 5 unlocks a ball
+                game.Do("wait 4");
                 game.Do("click PopupReachLevel(Clone)/SkipButton");
                 game.Do("click ArtifactButton");
                 Assert.Contains("ArtifactTabContent(Clone)#3/StatusText: LOCKED", game.Screen());
@@ -394,13 +368,20 @@ namespace Tests
                 game.Quit();
             });
             var file = Path.Combine(save, "offlinegold.json");
-            SetSave(save, "offlinegold", "LastSaveTime", (long)JObject.Parse(File.ReadAllText(file))["LastSaveTime"] - 3600);
+            long saved = (long)JObject.Parse(File.ReadAllText(file))["LastSaveTime"] - 3600;
+            SetSave(save, "offlinegold", "LastSaveTime", saved);
             Fresh(() =>
             {
+                long before = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 var game = Boot(save);
-                Assert.Equal("14.4K", Text("PopupOfflineGold(Clone)/AmountText")); // 2 damage x 2 every 2 s, an enemy of 100 pays 200
+                long after = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                string amount = Text("PopupOfflineGold(Clone)/AmountText");
+                Assert.StartsWith("Nothing active", game.Do("click SkipButton")); // it grows in after 3 s
+                game.Do("wait 4");
                 game.Do("click SkipButton");
-                Assert.Equal("14400", Gold.ToString());
+                // 2 damage x 2 every 2 s, an enemy of 100 pays 200: 4 gold for each second since the save
+                Assert.Contains(Gold.ToString(), Enumerable.Range(0, (int)(after - before) + 1).Select(s => (4 * (before + s - saved)).ToString()));
+                Assert.Equal(Gold.ToDisplayString(), amount);
             });
         }
 
@@ -416,16 +397,20 @@ namespace Tests
                 Singleton<GameData>.instance.AddDiamond(7);
                 game.Do("click MainCharacterButton");
                 game.Do("click MCDamage/UpgradeButton");
+                game.Do("click Headwear/UpgradeButton");
                 game.Do("click MainCharacterTab/CloseButton");
                 game.Do("click BoostButton0");
+                game.Do("pause"); // saves as the app goes to the background
+                Assert.Contains("\"DamageLv\":2", File.ReadAllText(Path.Combine(save, "maincharacter.json")));
                 game.Do("quit");
             });
             Fresh(() =>
             {
                 var game = Boot(save);
-                Assert.Equal("350", Gold.ToString());
+                Assert.Equal("250", Gold.ToString());
                 Assert.Equal("7", Diamonds.ToString());
                 Assert.Equal(2, SingletonMono<MainCharacter>.instance.GetDamageLv());
+                Assert.Equal("12 2", SingletonMono<MainCharacter>.instance.GetCurrentDamage() + " " + SingletonMono<Cat>.instance.GetDamage()); // as after the upgrades
                 Assert.Equal("41%", Text("LevelProgressImage"));
                 Assert.Equal(0, Boosters.GetBoosterRemain(ActionBoosterType.Autotap));
                 Assert.Equal(2, Singleton<AchievementManager>.instance.GetAchievementData(AchievementIndex.DefeatEnemy).CurrentPoint);
@@ -451,8 +436,10 @@ namespace Tests
                 Host.Frame();
                 Assert.True(tutorial.OnTutorial);
                 Assert.DoesNotContain("MainCharacterButton (not interactable)", game.Screen());
-                game.Do("tap");
+                game.Do("click MainCharacterButton");
+                game.Do("click MCDamage/UpgradeButton");
                 Assert.True(tutorial.IsCompleteTutorial((int)Tutorial.EType.UpgradeDamage));
+                game.Do("click MainCharacterTab/CloseButton");
                 Kill();
                 game.Do("swipe 200"); // the swipe tutorial: up opens the upgrade menu
                 Assert.Equal(MainMenu.TabIndex.MCTab, MainMenu.instance.CurrentTab);

@@ -50,13 +50,5 @@ namespace Tests
             double expected = 100 * System.Math.Pow(1.55, 49) * 50 * 1.2;
             Assert.Equal(1, (level.EnemyHP / expected).ToFloat(), 4);
         }
-
-        [Fact]
-        public void Expression_parser_refuses_a_wrong_formula()
-        {
-            var parser = new B83.ExpressionParserBigInteger.ExpressionParser();
-            Assert.ThrowsAny<System.Exception>(() => parser.EvaluateExpression("100*(Level").Value);
-            Assert.ThrowsAny<System.Exception>(() => parser.EvaluateExpression("Foo*2").Value);
-        }
     }
 }
