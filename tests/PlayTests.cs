@@ -410,7 +410,8 @@ namespace Tests
                 Assert.Equal("250", Gold.ToString());
                 Assert.Equal("7", Diamonds.ToString());
                 Assert.Equal(2, SingletonMono<MainCharacter>.instance.GetDamageLv());
-                Assert.Equal("12 2", SingletonMono<MainCharacter>.instance.GetCurrentDamage() + " " + SingletonMono<Cat>.instance.GetDamage()); // as after the upgrades
+                Assert.Equal("12", SingletonMono<MainCharacter>.instance.GetCurrentDamage().ToString()); // as after the upgrades
+                Assert.Equal("2", SingletonMono<Cat>.instance.GetDamage().ToString());
                 Assert.Equal("41%", Text("LevelProgressImage"));
                 Assert.Equal(0, Boosters.GetBoosterRemain(ActionBoosterType.Autotap));
                 Assert.Equal(2, Singleton<AchievementManager>.instance.GetAchievementData(AchievementIndex.DefeatEnemy).CurrentPoint);
