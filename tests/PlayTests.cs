@@ -412,6 +412,7 @@ namespace Tests
                 Assert.Equal(2, SingletonMono<MainCharacter>.instance.GetDamageLv());
                 Assert.Equal("12", SingletonMono<MainCharacter>.instance.GetCurrentDamage().ToString()); // as after the upgrades
                 Assert.Equal("2", SingletonMono<Cat>.instance.GetDamage().ToString());
+                Assert.Equal("110", SingletonMono<Cat>.instance.GetHeadwearUpgradePrice().ToString()); // as after buying it
                 Assert.Equal("41%", Text("LevelProgressImage"));
                 Assert.Equal(0, Boosters.GetBoosterRemain(ActionBoosterType.Autotap));
                 Assert.Equal(2, Singleton<AchievementManager>.instance.GetAchievementData(AchievementIndex.DefeatEnemy).CurrentPoint);

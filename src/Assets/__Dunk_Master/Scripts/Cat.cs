@@ -393,7 +393,7 @@ namespace DunkMaster
             }
             else
             {
-                HeadwearUpgradePrice = (Config.HeadwearPriceBase * BigInteger.Pow(1.1f, mData.HeadwearLv - 1));
+                HeadwearUpgradePrice = (Config.HeadwearPriceBase * BigInteger.Pow(1.1f, mData.HeadwearLv));
 
                 int deltaLv = mData.HeadwearLv - 1;
                 int currentSection = deltaLv / sLevelSection;
@@ -418,7 +418,7 @@ namespace DunkMaster
             }
             else
             {
-                FaceUpgradePrice = (Config.FacePriceBase * BigInteger.Pow(1.1f, mData.FaceLv - 1));
+                FaceUpgradePrice = (Config.FacePriceBase * BigInteger.Pow(1.1f, mData.FaceLv));
 
                 int deltaLv = mData.FaceLv - 1;
                 int currentSection = deltaLv / sLevelSection;
@@ -443,7 +443,7 @@ namespace DunkMaster
             }
             else
             {
-                AccessoriesUpgradePrice = (Config.AccessoriesPriceBase * BigInteger.Pow(1.1f, mData.AccessoriesLv - 1));
+                AccessoriesUpgradePrice = (Config.AccessoriesPriceBase * BigInteger.Pow(1.1f, mData.AccessoriesLv));
 
                 int deltaLv = mData.AccessoriesLv - 1;
                 int currentSection = deltaLv / sLevelSection;
@@ -468,7 +468,7 @@ namespace DunkMaster
             }
             else
             {
-                OuterwearUpgradePrice = (Config.OuterwearPriceBase * BigInteger.Pow(1.1f, mData.OuterwearLv - 1));
+                OuterwearUpgradePrice = (Config.OuterwearPriceBase * BigInteger.Pow(1.1f, mData.OuterwearLv));
 
                 int deltaLv = mData.OuterwearLv - 1;
                 int currentSection = deltaLv / sLevelSection;
@@ -492,7 +492,7 @@ namespace DunkMaster
             }
             else
             {
-                PantUpgradePrice = (Config.PantPriceBase * BigInteger.Pow(1.1f, mData.PantLv - 1));
+                PantUpgradePrice = (Config.PantPriceBase * BigInteger.Pow(1.1f, mData.PantLv));
 
                 int deltaLv = mData.PantLv - 1;
                 int currentSection = deltaLv / sLevelSection;
