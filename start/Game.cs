@@ -112,7 +112,8 @@ namespace Start
         string Click(string name, float seconds)
         {
             var matches = Host.Clickables().Where(g => Host.PathMatches(g, name)).ToList();
-            if (matches.Count > 1) matches = matches.Where(g => g.name == name || Host.PathOf(g) == name).ToList();
+            var exact = matches.Where(g => g.name == name || Host.PathOf(g) == name).ToList();
+            if (matches.Count > 1 && exact.Count > 0) matches = exact;
             if (matches.Count == 0) return "Nothing active to click named '" + name + "' (see 'screen').";
             if (matches.Count > 1) return "'" + name + "' could be: " + string.Join(", ", matches.Select(Host.PathOf));
             var target = matches[0];

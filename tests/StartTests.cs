@@ -36,6 +36,13 @@ namespace Tests
                 Assert.StartsWith("Unknown command", game.Do("tap many"));
                 Assert.StartsWith("Nothing active to click named 'ShopTab/CloseButton'", game.Do("click ShopTab/CloseButton"));
                 Assert.Contains("could be:", game.Do("click UpgradeButton") + game.Do("click MainCharacterButton") + game.Do("click UpgradeButton"));
+                foreach (var parent in new[] { "A", "B" }) // a path end that two objects share, neither by its whole name or path
+                {
+                    var row = new GameObject("Row").transform;
+                    row.SetParent(new GameObject(parent).transform);
+                    new GameObject("Buy").AddComponent<UnityEngine.UI.Button>().transform.SetParent(row);
+                }
+                Assert.StartsWith("'Row/Buy' could be: A/Row/Buy, B/Row/Buy", game.Do("click Row/Buy"));
                 int frame = Time.frameCount;
                 Assert.StartsWith("The play area is covered", game.Do("tap 5"));
                 Assert.Equal(frame, Time.frameCount);
@@ -53,7 +60,7 @@ namespace Tests
                 listener.Start();
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 2; i++) // a third request gets no answer
                     {
                         var context = listener.GetContext();
                         var body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
@@ -69,10 +76,10 @@ namespace Tests
                     string result = null;
                     request.SetUrl("http://127.0.0.1:" + port + "/");
                     if (post) request.AddParam("level", "7");
-                    else request.Addheader("X-Key", "abc");
+                    request.Addheader("X-Key", "abc");
                     request.SetCallback(answer => result = answer);
                     runner.StartCoroutine(request.StartRequest());
-                    for (int i = 0; i < 300 && result == null; i++)
+                    for (int i = 0; i < 1500 && result == null; i++)
                     {
                         Host.Frame();
                         System.Threading.Thread.Sleep(10);
@@ -80,7 +87,8 @@ namespace Tests
                     return result;
                 }
                 Assert.Equal("GET abc ", Request(false));
-                Assert.Equal("POST  level=7", Request(true));
+                Assert.Equal("POST abc level=7", Request(true));
+                Assert.Equal("Request timeout", Request(false)); // after ten seconds
                 listener.Stop();
             });
         }

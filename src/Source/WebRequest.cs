@@ -52,7 +52,7 @@ public class WebRequest
                 wwwForm.AddField(var.Key, var.Value);
             }
             
-            w = new WWW(mUrl, wwwForm);
+            w = new WWW(mUrl, wwwForm.data, postHeader);
             
         }
 
@@ -63,7 +63,7 @@ public class WebRequest
 
         if (mCallback != null)
         {
-            mCallback((!string.IsNullOrEmpty(w.text)) ? w.text : w.error);
+            mCallback(!w.isDone ? "Request timeout" : (!string.IsNullOrEmpty(w.text)) ? w.text : w.error);
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient. A request starts at
-// construction; isDone turns true when the answer (or the error) is in.
+// construction; isDone turns true when the answer (or the error) is in. Posted data goes as a
+// url-encoded form, Unity's default content type.
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
+        public byte[] data { get { return new FormUrlEncodedContent(fields).ReadAsByteArrayAsync().Result; } }
     }
 
     public class WWW
@@ -23,14 +25,8 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-            if (postData != null) request.Content = new ByteArrayContent(postData);
+            if (postData != null) request.Content = new ByteArrayContent(postData) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } };
             if (headers != null) foreach (var h in headers) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-            mTask = Send(request);
-        }
-
-        public WWW(string url, WWWForm form)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) };
             mTask = Send(request);
         }
 

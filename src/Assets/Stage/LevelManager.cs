@@ -437,7 +437,7 @@ namespace DunkMaster
             }
             else
             {
-                var total = _enemy.Reward * (Singleton<GameData>.instance.IsBoughtForeverBooster(GameData.ForeverBoosterType.x2EnemyReward) ? 2 : 1);
+                var total = _enemy.Reward;
                 //artifact
                 var ratioArtifact = Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xEnemyGold);
                 if (Singleton<GameData>.instance.IsBoughtForeverBooster(GameData.ForeverBoosterType.x2EnemyReward))
@@ -459,8 +459,7 @@ namespace DunkMaster
             {
                 LevelUp();
             }
-
-            if (!mRandomWave && mData.CurrentWave < WavePerLevel)
+            else if (!mRandomWave && mData.CurrentWave < WavePerLevel)
             {
                 AFramework.SingletonUI<ActionMenu>.instance.ShowKillFX();
                 mData.CurrentWave++;

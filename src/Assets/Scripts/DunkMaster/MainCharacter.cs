@@ -124,7 +124,7 @@ namespace DunkMaster {
 
             DamagePrice *= 1.1f;
 
-            int section = mData.DamageLv / sLevelSection;
+            int section = (mData.DamageLv - 1) / sLevelSection;
             CurrentDamage += Config.DamageIncrementPerLv[section >= Config.DamageIncrementPerLv.Length ? Config.DamageIncrementPerLv.Length - 1 : section]; ;
 
             mData.DamageLv += 1;
@@ -160,7 +160,7 @@ namespace DunkMaster {
 
             DamageFactorPrice *= 1.1f;
 
-            int section = mData.FactorLv / sLevelSection;
+            int section = (mData.FactorLv - 1) / sLevelSection;
             CurrentDamageFactor += Config.FactorIncrementPerLv[section >= Config.FactorIncrementPerLv.Length ? Config.FactorIncrementPerLv.Length - 1 : section];
 
             mData.FactorLv += 1;
@@ -644,7 +644,7 @@ namespace DunkMaster {
                     {
                         if (eventTimeline.Events[j].data.Name == "Dunk")
                         {
-                            flyTime = eventTimeline.Events[j].Time * _animation.duration;
+                            flyTime = eventTimeline.Events[j].Time;
                         }
                     }
                 }

@@ -122,7 +122,8 @@ namespace DunkMaster
 
             int currentSection = (mData.HeadwearLv / sLevelSection);
 
-            HeadwearDamage += Config.HeadwearDamageIncrementPerLv[currentSection >= Config.HeadwearDamageIncrementPerLv.Length ? Config.HeadwearDamageIncrementPerLv.Length - 1 : currentSection];
+            int damageSection = (mData.HeadwearLv - 1) / sLevelSection;
+            HeadwearDamage = mData.HeadwearLv == 0 ? Config.HeadwearDamageBase : HeadwearDamage + Config.HeadwearDamageIncrementPerLv[damageSection >= Config.HeadwearDamageIncrementPerLv.Length ? Config.HeadwearDamageIncrementPerLv.Length - 1 : damageSection];
 
             ++mData.HeadwearLv;
             Singleton<GameData>.instance.UseGold(price);
@@ -169,7 +170,8 @@ namespace DunkMaster
             FaceUpgradePrice *= 1.1f;
 
             int currentSection = (mData.FaceLv / sLevelSection);
-            FaceDamage += Config.FaceDamageIncrementPerLv[currentSection >= Config.FaceDamageIncrementPerLv.Length ? Config.FaceDamageIncrementPerLv.Length - 1 : currentSection];
+            int damageSection = (mData.FaceLv - 1) / sLevelSection;
+            FaceDamage = mData.FaceLv == 0 ? Config.FaceDamageBase : FaceDamage + Config.FaceDamageIncrementPerLv[damageSection >= Config.FaceDamageIncrementPerLv.Length ? Config.FaceDamageIncrementPerLv.Length - 1 : damageSection];
 
             ++mData.FaceLv;
             Singleton<GameData>.instance.UseGold(price);
@@ -215,7 +217,8 @@ namespace DunkMaster
             AccessoriesUpgradePrice *= 1.1f;
 
             int currentSection = (mData.AccessoriesLv / sLevelSection);
-            AccessoriesDamage += Config.AccessoriesDamageIncrementPerLv[currentSection >= Config.AccessoriesDamageIncrementPerLv.Length ? Config.AccessoriesDamageIncrementPerLv.Length - 1 : currentSection];
+            int damageSection = (mData.AccessoriesLv - 1) / sLevelSection;
+            AccessoriesDamage = mData.AccessoriesLv == 0 ? Config.AccessoriesDamageBase : AccessoriesDamage + Config.AccessoriesDamageIncrementPerLv[damageSection >= Config.AccessoriesDamageIncrementPerLv.Length ? Config.AccessoriesDamageIncrementPerLv.Length - 1 : damageSection];
 
             ++mData.AccessoriesLv;
             Singleton<GameData>.instance.UseGold(price);
@@ -261,7 +264,8 @@ namespace DunkMaster
             OuterwearUpgradePrice *= 1.1f;
 
             int currentSection = (mData.OuterwearLv / sLevelSection);
-            OuterwearDamage += Config.OuterwearDamageIncrementPerLv[currentSection >= Config.OuterwearDamageIncrementPerLv.Length ? Config.OuterwearDamageIncrementPerLv.Length - 1 : currentSection];
+            int damageSection = (mData.OuterwearLv - 1) / sLevelSection;
+            OuterwearDamage = mData.OuterwearLv == 0 ? Config.OuterwearDamageBase : OuterwearDamage + Config.OuterwearDamageIncrementPerLv[damageSection >= Config.OuterwearDamageIncrementPerLv.Length ? Config.OuterwearDamageIncrementPerLv.Length - 1 : damageSection];
 
             ++mData.OuterwearLv;
             Singleton<GameData>.instance.UseGold(price);
@@ -308,7 +312,8 @@ namespace DunkMaster
             PantUpgradePrice *= 1.1f;
 
             int currentSection = (mData.PantLv / sLevelSection);
-            PantDamage += Config.PantDamageIncrementPerLv[currentSection >= Config.PantDamageIncrementPerLv.Length ? Config.PantDamageIncrementPerLv.Length - 1 : currentSection];
+            int damageSection = (mData.PantLv - 1) / sLevelSection;
+            PantDamage = mData.PantLv == 0 ? Config.PantDamageBase : PantDamage + Config.PantDamageIncrementPerLv[damageSection >= Config.PantDamageIncrementPerLv.Length ? Config.PantDamageIncrementPerLv.Length - 1 : damageSection];
 
             ++mData.PantLv;
             Singleton<GameData>.instance.UseGold(price);

@@ -17,6 +17,7 @@ public class BasketConfig : ScriptableObject
             LevelConfig lastConfig = Levels[Levels.Count - 1];
             config.EnemyHP = lastConfig.EnemyHP;
             config.BossHP = lastConfig.BossHP;
+            config.Reward = lastConfig.Reward;
             return config;
         }
 

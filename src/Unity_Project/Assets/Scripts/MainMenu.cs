@@ -175,6 +175,7 @@ namespace DunkMaster
                 if (index != TabIndex.None)
                 {
                     SelectTab(TabIndex.None);
+                    return;
                 }
             }
 
@@ -258,7 +259,7 @@ namespace DunkMaster
 
             startPos.z = endPos.z;
 
-            Vector3 mediatePos = startPos + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1, 1), 0f);
+            Vector3 mediatePos = startPos + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f);
 
             Vector3[] path = new Vector3[] { startPos, mediatePos, endPos };
 
