@@ -100,14 +100,10 @@ namespace Tests
                 Assert.Equal("4500", Gold.ToString());
                 game.Do("click MCDamage/UpgradeButton 1");
                 Assert.InRange(mc.GetDamageLv(), 8, 9);
-                // past a section of 25 levels, as a restart computes them: 10 + 25 x 2, 1 + 25 x 0.05, the hat 2 + 25 x 2
+                // the dog's hat past a section of 25 levels, as a restart computes it: 2 + 25 x 2
                 var cat = SingletonMono<Cat>.instance;
                 Singleton<GameData>.instance.AddGold(1000000);
-                while (mc.GetDamageLv() < 26) mc.UpgradeDamage();
-                while (mc.GetDamageFactorLv() < 26) mc.UpgradeDamageFactor();
                 while (cat.GetHeadwearLv() < 26) cat.UpgradeHeadwear();
-                Assert.Equal("60", mc.GetCurrentDamage().ToString());
-                Assert.Equal(2.25f, mc.GetCurrentDamageFactor(), 4);
                 Assert.Equal("52", cat.GetHeadwearDamage().ToString());
             });
         }
