@@ -36,9 +36,9 @@ public class WebRequest
     {
         WWW w;
         Dictionary<string, string> postHeader = new Dictionary<string, string>();
-        foreach (KeyValuePair<string, string> var in mHeaders)
+        foreach (KeyValuePair<string, string> header in mHeaders)
         {
-            postHeader.Add(var.Key, var.Value);
+            postHeader.Add(header.Key, header.Value);
         }
         if (mParams.Count == 0)
         {
@@ -47,9 +47,9 @@ public class WebRequest
         else
         {
             WWWForm wwwForm = new WWWForm();
-            foreach (KeyValuePair<string, string> var in mParams)
+            foreach (KeyValuePair<string, string> param in mParams)
             {
-                wwwForm.AddField(var.Key, var.Value);
+                wwwForm.AddField(param.Key, param.Value);
             }
             
             w = new WWW(mUrl, wwwForm.data, postHeader);

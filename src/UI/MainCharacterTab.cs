@@ -35,7 +35,7 @@ namespace DunkMaster {
             UpdateMCUI();
             UpdateCatUI();
 
-            OnGoldChance();
+            OnGoldChange();
         }
         public void InitUI()
         {
@@ -159,9 +159,9 @@ namespace DunkMaster {
 
             UpdateMCUI();
             UpdateCatUI();
-            OnGoldChance();
+            OnGoldChange();
 
-            Singleton<GameData>.instance.EventOnGoldChange += OnGoldChance;
+            Singleton<GameData>.instance.EventOnGoldChange += OnGoldChange;
 
             mInited = true;
         }
@@ -186,7 +186,7 @@ namespace DunkMaster {
             MCCritical.LevelText.text = string.Format("Lv {0}", critLv.ToString());
             MCCritical.ProgressImage.fillAmount = (critLv % LevelThreshold) / LevelThreshold;
             MCCritical.DescriptionText.text = string.Format("Have {0}% chance to make\nx{1}-{2} critical shoot",
-                                                                SingletonMono<MainCharacter>.instance.GetCritChange() * 100,
+                                                                SingletonMono<MainCharacter>.instance.GetCritChance() * 100,
                                                                 SingletonMono<MainCharacter>.instance.GetCritMin(),
                                                                 SingletonMono<MainCharacter>.instance.GetCritMax());
             MCCritical.PriceText.text = SingletonMono<MainCharacter>.instance.GetUpgradeCritPrice().ToDisplayString();
@@ -241,7 +241,7 @@ namespace DunkMaster {
             Pant.PriceText.text = SingletonMono<Cat>.instance.GetPantUpgradePrice().ToDisplayString();
         }
 
-        void OnGoldChance()
+        void OnGoldChange()
         {
             MCDamage.UpgradeButton.interactable = Singleton<GameData>.instance.GetCurrentGold() >= SingletonMono<MainCharacter>.instance.GetUpgradeDamagePrice();
             MCFactor.UpgradeButton.interactable = Singleton<GameData>.instance.GetCurrentGold() >= SingletonMono<MainCharacter>.instance.GetUpgradeDamageFactorPrice();

@@ -227,14 +227,14 @@ namespace DunkMaster
             Debug.LogError(string.Format("IAPManager::OnConsumeFailedEvent {0}", _message));
         }
 
-        public void PurchaseItem(string _packageName)
+        public void PurchaseItem(string _packageID)
         {
             if (!IsInited)
             {
                 return;
             }
 
-            OpenIAB.purchaseProduct(_packageName, string.Empty);
+            OpenIAB.purchaseProduct(_packageID, string.Empty);
         }
     }
 }

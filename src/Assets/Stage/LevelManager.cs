@@ -158,9 +158,9 @@ namespace DunkMaster
             {
                 mCurrentMapColor = Mathf.Lerp(mCurrentMapColor, mMapColorTarget, Time.deltaTime * 4);
 
-                var ccc = Color.black;
-                ccc.a = mCurrentMapColor;
-                mMapFadeColor.color = ccc;
+                var fadeColor = Color.black;
+                fadeColor.a = mCurrentMapColor;
+                mMapFadeColor.color = fadeColor;
             }
 
             if (mEnemyList.Count <= 0)
@@ -394,17 +394,17 @@ namespace DunkMaster
                 mForceEndWave = true;
                 if (allowPopup)
                 {
-                    GameData.ForeverBoosterType[] bus = new GameData.ForeverBoosterType[]{
+                    GameData.ForeverBoosterType[] boosterTypes = new GameData.ForeverBoosterType[]{
 						GameData.ForeverBoosterType.x2BossTime,
 						GameData.ForeverBoosterType.x2Score};
 
-                    int index = Random.Range(0, bus.Length);
-                    for (int counter = 0; counter < bus.Length; ++counter)
+                    int index = Random.Range(0, boosterTypes.Length);
+                    for (int counter = 0; counter < boosterTypes.Length; ++counter)
                     {
-                        GameData.ForeverBoosterType bt = bus[(counter + index) % bus.Length];
-                        if (!Singleton<GameData>.instance.IsBoughtForeverBooster(bt))
+                        GameData.ForeverBoosterType boosterType = boosterTypes[(counter + index) % boosterTypes.Length];
+                        if (!Singleton<GameData>.instance.IsBoughtForeverBooster(boosterType))
                         {
-                            SingletonMono<PopupManager>.instance.Push("PopupBossFail", bt);
+                            SingletonMono<PopupManager>.instance.Push("PopupBossFail", boosterType);
                             break;
                         }
                     }

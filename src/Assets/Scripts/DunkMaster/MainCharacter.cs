@@ -51,7 +51,7 @@ namespace DunkMaster {
 
         bool mInited = false;
 
-        float mLastAutoTapTime;
+        float mAutoTapTimer;
         float mMoneyRainTimer;
 
         Vector3 mOriginPosition;
@@ -89,7 +89,7 @@ namespace DunkMaster {
             damage.DamageValue = GetCurrentDamage() * GetCurrentDamageFactor() * RageMultiplier[(int)GameManager.instance.RageValue]
                 * ArtifactManager.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xTapDamage);
 
-            if(allowCrit && UnityEngine.Random.Range(0f, 1f) <= GetCritChange())
+            if(allowCrit && UnityEngine.Random.Range(0f, 1f) <= GetCritChance())
             {
                 damage.IsCrit = true;
                 damage.DamageValue *= GetCritDamage();
@@ -170,7 +170,7 @@ namespace DunkMaster {
             AchievementManager.instance.AchievementAdd(AchievementIndex.UpgradeCharacter, 1);
         }
 
-        public float GetCritChange()
+        public float GetCritChance()
         {
             return CritChance;
         }
@@ -425,12 +425,12 @@ namespace DunkMaster {
                 {
                     if(mSkeletonAnimation.AnimationName == IdleAni) { mSkeletonAnimation.state.SetAnimation(0, AutoAni, false); }
 
-                    mLastAutoTapTime += deltaTime;
+                    mAutoTapTimer += deltaTime;
 
-                    if(mLastAutoTapTime >= 0.1f)
+                    if(mAutoTapTimer >= 0.1f)
                     {
                         Damage damage = MainCharacter.instance.GetDamage();
-                        damage.DamageValue *= (mLastAutoTapTime * BoosterManager.instance.BoosterModifier(ActionBoosterType.Autotap));
+                        damage.DamageValue *= (mAutoTapTimer * BoosterManager.instance.BoosterModifier(ActionBoosterType.Autotap));
 
                         Ball b = SpawnRandomBall(AutoAni);
                         
@@ -438,7 +438,7 @@ namespace DunkMaster {
 
                         TapEffect.CreateTapEffect(ActionPhaseTouch.instance.LastTouchPos);
 
-                        mLastAutoTapTime = 0;
+                        mAutoTapTimer = 0;
                     }
                 }
 
@@ -1002,7 +1002,7 @@ namespace DunkMaster {
             }
         }
 
-        public void OnChanceBallSkin(Sprite ballSprite)
+        public void OnChangeBallSkin(Sprite ballSprite)
         {
             var skeleton = mSkeletonAnimation.skeleton;
             var skeletonData = skeleton.Data;

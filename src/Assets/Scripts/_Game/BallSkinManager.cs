@@ -120,7 +120,7 @@ namespace DunkMaster
         public void Init()
         {
             MainBallConfig = Resources.Load<BallSkinConfig>("Config/BallSkinConfig");
-            SingletonMono<MainCharacter>.instance.OnChanceBallSkin(GetCurrentMainBallSprite());
+            SingletonMono<MainCharacter>.instance.OnChangeBallSkin(GetCurrentMainBallSprite());
             SingletonUI<MainMenu>.instance.BallTab.InitUI();
             foreach (var record in MainBallConfig.Record)
             {
@@ -208,7 +208,7 @@ namespace DunkMaster
         public void SelectBallSkin(int index)
         {
             mData.UsedSkinIndex = index;
-            SingletonMono<MainCharacter>.instance.OnChanceBallSkin(GetCurrentMainBallSprite());
+            SingletonMono<MainCharacter>.instance.OnChangeBallSkin(GetCurrentMainBallSprite());
         }
 	}
 }

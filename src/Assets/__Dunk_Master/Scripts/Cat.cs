@@ -611,47 +611,47 @@ namespace DunkMaster
 
         void UpdateHatSprite()
         {
-            int damageIdx = mData.HeadwearLv / (LevelSectionForSkin * sLevelSection);
+            int skinIdx = mData.HeadwearLv / (LevelSectionForSkin * sLevelSection);
 
-            damageIdx %= HatAttachments.Length;
+            skinIdx %= HatAttachments.Length;
 
-            mSkeletonAnimation.skeleton.SetAttachment(HatSlot, HatAttachments[damageIdx]);
+            mSkeletonAnimation.skeleton.SetAttachment(HatSlot, HatAttachments[skinIdx]);
         }
 
         void UpdateWeaponSprite()
         {
-            int damageIdx = mData.FaceLv / (LevelSectionForSkin * sLevelSection);
+            int skinIdx = mData.FaceLv / (LevelSectionForSkin * sLevelSection);
 
-            damageIdx %= WeaponAttachments.Length;
+            skinIdx %= WeaponAttachments.Length;
 
-            mSkeletonAnimation.skeleton.SetAttachment(WeaponSlot, WeaponAttachments[damageIdx]);
+            mSkeletonAnimation.skeleton.SetAttachment(WeaponSlot, WeaponAttachments[skinIdx]);
         }
 
         void UpdateCigarSprite()
         {
-            int damageIdx = mData.AccessoriesLv / (LevelSectionForSkin * sLevelSection);
+            int skinIdx = mData.AccessoriesLv / (LevelSectionForSkin * sLevelSection);
 
-            damageIdx %= CigarAttachments.Length;
+            skinIdx %= CigarAttachments.Length;
 
-            mSkeletonAnimation.skeleton.SetAttachment(CigarSlot, CigarAttachments[damageIdx]);
+            mSkeletonAnimation.skeleton.SetAttachment(CigarSlot, CigarAttachments[skinIdx]);
         }
 
         void UpdateSunglassesSprite()
         {
-            int damageIdx = mData.OuterwearLv / (LevelSectionForSkin * sLevelSection);
+            int skinIdx = mData.OuterwearLv / (LevelSectionForSkin * sLevelSection);
 
-            damageIdx %= SunglassesAttachments.Length;
+            skinIdx %= SunglassesAttachments.Length;
 
-            mSkeletonAnimation.skeleton.SetAttachment(SunglassesSlot, SunglassesAttachments[damageIdx]);
+            mSkeletonAnimation.skeleton.SetAttachment(SunglassesSlot, SunglassesAttachments[skinIdx]);
         }
 
         void UpdateNecklaceSprite()
         {
-            int damageIdx = mData.PantLv / (LevelSectionForSkin * sLevelSection);
+            int skinIdx = mData.PantLv / (LevelSectionForSkin * sLevelSection);
 
-            damageIdx %= NecklaceAttachments.Length;
+            skinIdx %= NecklaceAttachments.Length;
 
-            mSkeletonAnimation.skeleton.SetAttachment(NecklaceSlot, NecklaceAttachments[damageIdx]);
+            mSkeletonAnimation.skeleton.SetAttachment(NecklaceSlot, NecklaceAttachments[skinIdx]);
         }
 
         public Sprite GetCurrentWeaponSprite()

@@ -87,8 +87,8 @@ namespace DunkMaster
             levelPos.x = 1000;
             LevelImage.transform.localPosition = levelPos;
 
-            var textImageAnimation = DOTween.Sequence();
-            textImageAnimation
+            var newImageAnimation = DOTween.Sequence();
+            newImageAnimation
                 .Append(NewImage.transform.DOLocalMoveX(0, 0.5f).SetEase(Ease.OutBack))
                 .Append(NewImage.transform.DOLocalMoveX(0, 0.5f))
                 .Append(NewImage.transform.DOLocalMoveX(1000, 0.5f).SetEase(Ease.InBack));

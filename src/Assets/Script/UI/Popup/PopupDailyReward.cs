@@ -26,9 +26,9 @@ public class PopupDailyReward : PopupBase
     {
         base.Init(initParams);
         int curCheckReward = (int)initParams[0];
-        List<DailyRewardConfigData> arr = Singleton<DailyRewardManager>.instance.Config.Record;
+        List<DailyRewardConfigData> records = Singleton<DailyRewardManager>.instance.Config.Record;
 
-        if (arr.Count != RewardContent.Length)
+        if (records.Count != RewardContent.Length)
         {
             Debug.LogError("ERRORRRRRRRRRR");
         }
@@ -36,26 +36,26 @@ public class PopupDailyReward : PopupBase
         for (int i = 0; i < RewardContent.Length; i++)
         {
             DailyRewardContent curContent = RewardContent[i];
-            curContent.RewardImage.sprite = arr[i].Icon;
+            curContent.RewardImage.sprite = records[i].Icon;
             if (i == curCheckReward)
             {
                 curContent.DayText.text = "Today";
                 curContent.ClaimObj.SetActive(true);
-                if (arr[i].Reward == DailyRewardManager.DailyRewardType.BallSkin)
+                if (records[i].Reward == DailyRewardManager.DailyRewardType.BallSkin)
                 {
                     curContent.RewardAmount.text = "1";
                     curContent.RewardAmount.transform.parent.gameObject.SetActive(false);
                 }
-                else if (arr[i].Reward == DailyRewardManager.DailyRewardType.Gold)
+                else if (records[i].Reward == DailyRewardManager.DailyRewardType.Gold)
                 {
-                    curContent.RewardAmount.text = (SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * (BigInteger)arr[i].Amount).ToShortDisplayString();
+                    curContent.RewardAmount.text = (SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * (BigInteger)records[i].Amount).ToShortDisplayString();
                 }
                 else
                 {
-                    curContent.RewardAmount.text = arr[i].Amount.ToString();
+                    curContent.RewardAmount.text = records[i].Amount.ToString();
                 }
 
-                CurrentRewardImage.sprite = arr[i].Icon;
+                CurrentRewardImage.sprite = records[i].Icon;
                 CurrentAmountText.text = curContent.RewardAmount.text;
                 curContent.RewardImage.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
 

@@ -105,10 +105,10 @@ public class PopupFreeBooster : PopupBase
         do
         {
             mCurrentCountdown -= Time.deltaTime;
-            var temp = Mathf.Clamp(mCurrentCountdown, 0f, MaxCountdownTime) / MaxCountdownTime;
+            var fillAmount = Mathf.Clamp(mCurrentCountdown, 0f, MaxCountdownTime) / MaxCountdownTime;
             for (int i = 0; i < CountdownImage.Length; i++)
             {
-                CountdownImage[i].fillAmount = temp;
+                CountdownImage[i].fillAmount = fillAmount;
             }
 
             yield return mWait;

@@ -29,9 +29,9 @@ public class PopupOpenBigChest : PopupBase
         base.Init(initParams);
 
         CloseButtonHolder.transform.localScale = Vector3.zero;
-        Color temp = LightEffect.color;
-        temp.a = 0f;
-        LightEffect.color = temp;
+        Color lightColor = LightEffect.color;
+        lightColor.a = 0f;
+        LightEffect.color = lightColor;
         int boosterRange = 4;
         float multiplier = Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xChestReward);
 

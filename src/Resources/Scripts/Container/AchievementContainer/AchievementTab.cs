@@ -21,9 +21,9 @@ namespace DunkMaster
             List<AchievementRecord> configs = AchievementManager.instance.AchievementConfig.Record;
             for (int i = 0; i < configs.Count; i++)
             {
-                AchievementContent playerTabContent = Instantiate(AchievementTabContent, Content);
-                playerTabContent.InitUI(configs[i]);
-                mContentList.Add(playerTabContent);
+                AchievementContent achievementContent = Instantiate(AchievementTabContent, Content);
+                achievementContent.InitUI(configs[i]);
+                mContentList.Add(achievementContent);
             }
             
             AchievementTabContent.gameObject.SetActive(false);

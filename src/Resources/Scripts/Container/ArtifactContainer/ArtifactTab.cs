@@ -25,13 +25,13 @@ namespace DunkMaster
             List<ArtifactRecord> configs = ArtifactManager.instance.ArtifactConfig.Record;
             for (int i = 0; i < configs.Count; i++)
             {
-                ArtifactTabContent playerTabContent = Instantiate(ArtifactTabContent, Content);
-                playerTabContent.InitUI(configs[i]);
-                mContentList.Add(playerTabContent);
+                ArtifactTabContent artifactContent = Instantiate(ArtifactTabContent, Content);
+                artifactContent.InitUI(configs[i]);
+                mContentList.Add(artifactContent);
 
                 if (i == 0)
                 {
-                    playerTabContent.UpgradeButton.gameObject.AddComponent<TutorialButton>();
+                    artifactContent.UpgradeButton.gameObject.AddComponent<TutorialButton>();
                 }
             }
 

@@ -40,10 +40,10 @@ namespace DunkMaster
         {
             DescriptionText.text = string.Format(mData.Description, ArtifactManager.instance.GetArtifactBonus(Index));
 
-            var currentIndex = ArtifactManager.instance.GetArtifactLevel(Index);
-            ProgressImage.fillAmount = (float)Mathf.Clamp(currentIndex, 0, mData.PriceList.Count) / (float)mData.PriceList.Count;
+            var currentLevel = ArtifactManager.instance.GetArtifactLevel(Index);
+            ProgressImage.fillAmount = (float)Mathf.Clamp(currentLevel, 0, mData.PriceList.Count) / (float)mData.PriceList.Count;
 
-            if (currentIndex >= mData.PriceList.Count)
+            if (currentLevel >= mData.PriceList.Count)
             {
                 StatusText.gameObject.SetActive(true);
                 PriceText.gameObject.SetActive(false);

@@ -27,9 +27,9 @@ namespace DunkMaster
             var configs = SingletonMono<BallSkinManager>.instance.GetMainBallConfig().Record;
             for (int i = 0; i < configs.Count; i++)
             {
-                BallTabContent playerTabContent = Instantiate(BallTabContent, Content);
-                playerTabContent.InitUI(configs[i]);
-                mContentList.Add(playerTabContent);
+                BallTabContent ballContent = Instantiate(BallTabContent, Content);
+                ballContent.InitUI(configs[i]);
+                mContentList.Add(ballContent);
             }
             
             BallTabContent.gameObject.SetActive(false);
