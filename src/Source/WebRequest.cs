@@ -56,10 +56,9 @@ public class WebRequest
             
         }
 
-        float requestTime = 0.0f;
-        requestTime = Time.realtimeSinceStartup + 10.0f;
+        float timeoutTime = Time.realtimeSinceStartup + 10.0f;
 
-        yield return new WaitUntil(() => w.isDone || requestTime < Time.realtimeSinceStartup);
+        yield return new WaitUntil(() => w.isDone || timeoutTime < Time.realtimeSinceStartup);
 
         if (mCallback != null)
         {

@@ -194,7 +194,7 @@ namespace DunkMaster {
             var accuracyLv = SingletonMono<MainCharacter>.instance.GetAccuracyLv();
             MCAccuracy.LevelText.text = string.Format("Lv {0}", accuracyLv.ToString());
             MCAccuracy.ProgressImage.fillAmount = (accuracyLv % LevelThreshold) / LevelThreshold;
-            MCAccuracy.DescriptionText.text = Mathf.Min(SingletonMono<MainCharacter>.instance.GetAccuracy()).ToString();
+            MCAccuracy.DescriptionText.text = SingletonMono<MainCharacter>.instance.GetAccuracy().ToString();
             MCAccuracy.PriceText.text = SingletonMono<MainCharacter>.instance.GetAccuracyUpgradePrice().ToDisplayString();
 
             if (SingletonMono<MainCharacter>.instance.GetAccuracy() >= 1)

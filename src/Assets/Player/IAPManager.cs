@@ -149,7 +149,7 @@ namespace DunkMaster
             IsInited = true;
             mOnIniting = false;
 
-            Debug.Log(string.Format("IAPManager::OnBillingSupportedEvent"));
+            Debug.Log("IAPManager::OnBillingSupportedEvent");
 
             List<string> skus = new List<string>();
             foreach (var package in Packages)

@@ -168,7 +168,7 @@ namespace DunkMaster
 			sSecondCount += Time.deltaTime;
 			if (sSecondCount >= 2)
 			{
-				sTotalDamage /= (BigInteger)(float)sSecondCount;
+				sTotalDamage /= sSecondCount;
 				sSecondCount = 1f;
 				Singleton<AchievementManager>.instance.AchievementSet (AchievementIndex.TapPower, sTotalDamage);
 			}

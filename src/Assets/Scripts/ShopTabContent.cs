@@ -47,7 +47,7 @@ public class ShopTabContent : UIBehaviour
             case ItemUnlockRequirement.Diamond:
                 DiamondPrice.gameObject.SetActive(true);
                 DiamondPrice.text = _priceText;
-                BuyButton.interactable = Singleton<GameData>.instance.GetCurrentDiamond() >= (BigInteger)int.Parse(_priceText);
+                BuyButton.interactable = Singleton<GameData>.instance.GetCurrentDiamond() >= int.Parse(_priceText);
                 break;
             case ItemUnlockRequirement.RealMoney:
                 RealMoneyPrice.gameObject.SetActive(true);
@@ -83,7 +83,7 @@ public class ShopTabContent : UIBehaviour
                 break;
             case ShopItemRewardType.Gold:
                 DescriptionText.text = string.Format(mConfig.Description,
-                    ((BigInteger)mConfig.ShopItemRewards[0].RewardAmount * SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward).ToDisplayString(false));
+                    (mConfig.ShopItemRewards[0].RewardAmount * SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward).ToDisplayString(false));
                 SetPrice(mConfig.RequirementType, mConfig.RequirementValue);
                 break;
             default:
@@ -126,7 +126,7 @@ public class ShopTabContent : UIBehaviour
             {
                 case ShopItemRewardType.Gold:
                     Singleton<AchievementManager>.instance.AchievementAdd(AchievementIndex.OpenChest, 1);
-                    Singleton<GameData>.instance.AddGold((BigInteger)reward.RewardAmount * SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward);
+                    Singleton<GameData>.instance.AddGold(reward.RewardAmount * SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward);
                     break;
                 case ShopItemRewardType.Diamond:
                     Singleton<GameData>.instance.AddDiamond(reward.RewardAmount);

@@ -151,8 +151,7 @@ namespace DunkMaster
                 return;
             }
 
-            var delta = Time.deltaTime;
-            mCurrentRoundTime += delta;
+            mCurrentRoundTime += Time.deltaTime;
 
             if (!Mathf.Approximately(mCurrentMapColor, mMapColorTarget))
             {
@@ -221,8 +220,8 @@ namespace DunkMaster
 
                     enemy.Init(
                         mDirection,
-                        CurrentLevelConfig.EnemyHP * (AFramework.BigInteger)2.2f,
-                        CurrentLevelConfig.Reward * (AFramework.BigInteger)1.1f,
+                        CurrentLevelConfig.EnemyHP * 2.2f,
+                        CurrentLevelConfig.Reward * 1.1f,
                         false);
                 }
                 else

@@ -43,7 +43,7 @@ namespace DunkMaster
 		/// <summary>A ball from the pool in the current skin, at rest; kinematic balls do not fall.</summary>
 		public static Ball CreateObject(bool kinematic, float gravityScale)
 		{
-			var ball = (Ball)Spawn(sPrefab, SingletonMono<BallSkinManager>.instance.GetCurrentMainBallSprite());
+			var ball = Spawn(sPrefab, SingletonMono<BallSkinManager>.instance.GetCurrentMainBallSprite());
 			ball.MyBody2D.isKinematic = kinematic;
 			ball.MyBody2D.gravityScale = gravityScale;
 			return ball;

@@ -763,7 +763,7 @@ namespace DunkMaster {
                     Ball ball = Ball.CreateObject(false, 4f);
                     ball.MyBody2D.velocity = Vector3.zero;
                    
-                    Vector3 spawnpos = LevelManager.instance.ClothPosition() + new Vector3(0, 0, 0);
+                    Vector3 spawnpos = LevelManager.instance.ClothPosition();
                     spawnpos.z = 0;
 
                     ball.transform.position = spawnpos;

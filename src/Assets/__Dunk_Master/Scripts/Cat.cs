@@ -92,7 +92,7 @@ namespace DunkMaster
         #region part damage+price
         public BigInteger GetDamage()
         {
-            return (GetHeadwearDamage() + GetFaceDamage() + GetAccessoriesDamage() + GetOuterwearDamage() + GetPantDamage()) * (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xIdleDamage);
+            return (GetHeadwearDamage() + GetFaceDamage() + GetAccessoriesDamage() + GetOuterwearDamage() + GetPantDamage()) * Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xIdleDamage);
         }
 
         public BigInteger GetHeadwearDamage()
@@ -102,7 +102,7 @@ namespace DunkMaster
 
         public BigInteger GetHeadwearUpgradePrice()
         {
-            return HeadwearUpgradePrice / (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
+            return HeadwearUpgradePrice / Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
         }
 
         public int GetHeadwearLv()
@@ -151,7 +151,7 @@ namespace DunkMaster
 
         public BigInteger GetFaceUpgradePrice()
         {
-            return FaceUpgradePrice / (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
+            return FaceUpgradePrice / Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
         }
 
         public int GetFaceLv()
@@ -198,7 +198,7 @@ namespace DunkMaster
 
         public BigInteger GetAccessoriesUpgradePrice()
         {
-            return AccessoriesUpgradePrice / (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
+            return AccessoriesUpgradePrice / Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
         }
 
         public int GetAccessoriesLv()
@@ -245,7 +245,7 @@ namespace DunkMaster
 
         public BigInteger GetOuterwearUpgradePrice()
         {
-            return OuterwearUpgradePrice / (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
+            return OuterwearUpgradePrice / Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
         }
 
         public int GetOuterwearLv()
@@ -293,7 +293,7 @@ namespace DunkMaster
 
         public BigInteger GetPantUpgradePrice()
         {
-            return PantUpgradePrice / (BigInteger)Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
+            return PantUpgradePrice / Singleton<ArtifactManager>.instance.GetTotalMultiplier(ArtifactManager.ArtifactBonusType.xUpgradeReduce);
         }
 
         public int GetPantLv()

@@ -48,7 +48,7 @@ public class PopupDailyReward : PopupBase
                 }
                 else if (records[i].Reward == DailyRewardManager.DailyRewardType.Gold)
                 {
-                    curContent.RewardAmount.text = (SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * (BigInteger)records[i].Amount).ToShortDisplayString();
+                    curContent.RewardAmount.text = (SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * records[i].Amount).ToShortDisplayString();
                 }
                 else
                 {

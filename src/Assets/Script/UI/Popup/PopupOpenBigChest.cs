@@ -49,7 +49,7 @@ public class PopupOpenBigChest : PopupBase
             else if (curIndex == boosterRange)
             {
                 ItemImage[i].sprite = SingletonMono<UIGlobalInfo>.instance.GoldRewardSprite;
-                BigInteger finalAmount = SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * 20 * (BigInteger)multiplier;
+                BigInteger finalAmount = SingletonMono<LevelManager>.instance.GetCurrentLevelConfig().Reward * 20 * multiplier;
                 Singleton<GameData>.instance.AddGold(finalAmount);
                 ItemText[i].text = finalAmount.ToShortDisplayString();
             }
