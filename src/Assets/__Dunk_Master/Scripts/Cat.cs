@@ -134,7 +134,7 @@ namespace DunkMaster
             {
                 UpdateHatSprite();
 
-                if (mData.HeadwearLv % (sLevelSection * 2) == 0)
+                if (mData.HeadwearLv % (LevelSectionForSkin * sLevelSection) == 0)
                     SingletonMono<GameManager>.instance.SpawnSkinChangeEffect(transform.position + new Vector3(0, 0.44f, 0));
             }
 
@@ -182,7 +182,7 @@ namespace DunkMaster
             {
                 UpdateWeaponSprite();
 
-                if (mData.FaceLv % (sLevelSection * 2) == 0)
+                if (mData.FaceLv % (LevelSectionForSkin * sLevelSection) == 0)
                     SingletonMono<GameManager>.instance.SpawnSkinChangeEffect(transform.position + new Vector3(0, 0.44f, 0));
             }
 
@@ -227,7 +227,7 @@ namespace DunkMaster
             if (currentSection != nextSection)
             {
                 UpdateCigarSprite();
-                if (mData.AccessoriesLv % (sLevelSection * 2) == 0)
+                if (mData.AccessoriesLv % (LevelSectionForSkin * sLevelSection) == 0)
                 {
                     SingletonMono<GameManager>.instance.SpawnSkinChangeEffect(transform.position + new Vector3(0, 0.44f, 0));
                 }
@@ -275,7 +275,7 @@ namespace DunkMaster
             if (currentSection != nextSection)
             {
                 UpdateSunglassesSprite();
-                if (mData.OuterwearLv % (sLevelSection * 2) == 0)
+                if (mData.OuterwearLv % (LevelSectionForSkin * sLevelSection) == 0)
                 {
                     SingletonMono<GameManager>.instance.SpawnSkinChangeEffect(transform.position + new Vector3(0, 0.44f, 0));
                 }
@@ -323,7 +323,7 @@ namespace DunkMaster
             if (currentSection != nextSection)
             {
                 UpdateNecklaceSprite();
-                if (mData.PantLv % (sLevelSection * 2) == 0)
+                if (mData.PantLv % (LevelSectionForSkin * sLevelSection) == 0)
                 {
                     SingletonMono<GameManager>.instance.SpawnSkinChangeEffect(transform.position + new Vector3(0, 0.44f, 0));
                 }
